@@ -1,12 +1,7 @@
-using EPiServer.Web;
 using EPiServer.Core;
-using EPiServer.Globalization;
 using EPiServer.DataAccess;
 using EPiServer;
-using EPiServer.SpecializedProperties;
 using EPiServer.Security;
-using EPiServer.Web.Hosting;
-using EPiServer.Filters;
 
 namespace PageTypeBuilder
 {

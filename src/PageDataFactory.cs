@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using EPiServer.Core;
-using PageTypeBuilder.Configuration;
 using System.Collections;
 using EPiServer.DataAccess;
 using EPiServer.Security;
@@ -12,7 +11,7 @@ namespace PageTypeBuilder
     public class PageDataFactory : IPageDataFactory
     {
         private static PageDataFactory _instance;
-        private IPageDataFactorySource _store = new EPiServerPageDataFactorySource();
+        private IPageDataStore _store = new EPiServerPageStore();
         private IPageTypeResolver _typeResolver = new ReflectionPageTypeResolver();
 
         /// <summary>
@@ -44,10 +43,10 @@ namespace PageTypeBuilder
         }
 
         /// <summary>
-        /// Set a IPageDataFactorySource
+        /// Set a IPageDataStore
         /// </summary>
         /// <param name="pageDataStore">The page data store.</param>
-        public void SetStoreInstance(IPageDataFactorySource pageDataStore)
+        public void SetStoreInstance(IPageDataStore pageDataStore)
         {
             this._store = pageDataStore;
         }
