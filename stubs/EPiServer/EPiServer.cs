@@ -71,22 +71,21 @@ namespace EPiServer
 
         public PageDataCollection GetChildren(PageReference pageLink)
         {
-            lock (_pages)
-            {
-                GetPage(pageLink);
-                PageDataCollection children = new PageDataCollection();
-                children.AddRange(_pages.Where(p => pageLink.Equals(p.ParentLink)).GroupBy(p => p.PageLink.ID).Select(g => g.First()));
-                return children;
-            }
+            return Children(pageLink, version => true);
         }
 
         public PageDataCollection GetChildren(PageReference pageLink, ILanguageSelector selector)
+        {
+            return Children(pageLink, version => version.LanguageBranch == selector.LanguageBranch);
+        }
+
+        private PageDataCollection Children(PageReference pageLink, Func<PageData, bool> version)
         {
             lock (_pages)
             {
                 GetPage(pageLink);
                 PageDataCollection children = new PageDataCollection();
-                children.AddRange(_pages.Where(p => pageLink.Equals(p.ParentLink) && p.LanguageBranch == selector.LanguageBranch));
+                children.AddRange(_pages.Where(p => pageLink.Equals(p.ParentLink) && version(p)).GroupBy(p => p.PageLink.ID).Select(g => g.First()));
                 return children;
             }
         }
