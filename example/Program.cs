@@ -21,8 +21,8 @@ article["Summary"] = "Typed";
 factory.Save(article, SaveAction.Publish);
 factory.Save(new PageData { PageLink = article.PageLink, ParentLink = start, PageTypeID = articleType.ID, PageName = "Artikel", LanguageBranch = "sv" }, SaveAction.Publish, AccessLevel.Publish);
 factory.Save(new PageData { ParentLink = start, PageTypeID = newsType.ID, PageName = "News", LanguageBranch = "en" }, SaveAction.Publish);
-factory.Save(new PageData { ParentLink = start, PageTypeID = newsType.ID, PageName = "News draft", LanguageBranch = "en" }, SaveAction.Save);
-Console.WriteLine("Saved pages " + start.ID + " to " + article.PageLink.ID);
+PageReference last = factory.Save(new PageData { ParentLink = start, PageTypeID = newsType.ID, PageName = "News draft", LanguageBranch = "en" }, SaveAction.Save);
+Console.WriteLine("Saved pages " + start.ID + " to " + last.ID);
 
 DataFactory.Instance.CurrentUserAccess = AccessLevel.Read;
 try
