@@ -17,8 +17,8 @@ namespace PageTypeBuilder
         /// </summary>
         PageReference Save(PageData pageToSave, SaveAction saveAction, AccessLevel accessLevel);
         PageData GetPage(PageReference pageReference);
-        PageData GetPage(PageReference pageReference, EPiServer.Core.ILanguageSelector languageSelector);
+        PageData GetPage(PageReference pageReference, ILanguageSelector languageSelector);
         PageDataCollection GetChildren(PageReference pageReference);
-        PageDataCollection GetChildren(PageReference pageReference, EPiServer.Core.ILanguageSelector languageSelector);
+        PageDataCollection GetChildren(PageReference pageReference, ILanguageSelector languageSelector);
     }
 }
