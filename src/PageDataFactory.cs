@@ -114,16 +114,12 @@ namespace PageTypeBuilder
         /// <param name="pageReference">The page reference.</param>
         public PageDataCollection GetChildren(PageReference pageReference)
         {
-            PageDataCollection orgCollection = this._store.GetChildren(pageReference);
-
-            return ConvertToTyped(orgCollection);
+            return ConvertToTyped(this._store.GetChildren(pageReference));
         }
 
         public PageDataCollection GetChildren(PageReference pageReference, ILanguageSelector languageSelector)
         {
-            PageDataCollection orgCollection = this._store.GetChildren(pageReference, languageSelector);
-
-            return ConvertToTyped(orgCollection);
+            return ConvertToTyped(this._store.GetChildren(pageReference, languageSelector));
         }
 
 
@@ -179,8 +175,7 @@ namespace PageTypeBuilder
             // empty collection, not null.
             foreach (PageData originalPage in pageDataCollection)
             {
-                PageData typedPage = ConvertToTyped(originalPage);
-                typedCollection.Add(typedPage);
+                typedCollection.Add(ConvertToTyped(originalPage));
             }
 
             return typedCollection;
