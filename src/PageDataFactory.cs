@@ -15,7 +15,7 @@ namespace PageTypeBuilder
         private IPageTypeResolver _typeResolver = new ReflectionPageTypeResolver();
 
         /// <summary>
-        /// Used to optionaly override the EPiServer method Page.CheckPublishedStatus
+        /// Used to optionally override the EPiServer method Page.CheckPublishedStatus
         /// </summary>
         private Func<PageData, PagePublishedStatus, bool> _checkPublishedStatusMethod = CallPageCheckPublishedStatus;
 
